@@ -1,0 +1,19 @@
+using UnityEngine;
+using System;
+
+namespace OrthoIso
+{
+    public class FocusInfo
+    {
+        public Vector3 pos;
+        public Action onComplete;
+        public FocusInfo next;
+
+        public FocusInfo(Vector3 p, Action act, FocusInfo info)
+        {
+            pos = p;
+            onComplete = act;
+            next = info;
+        }
+    }
+}
