@@ -26,12 +26,14 @@ public class AppearAnimator : AppearEffect
     {
         m_animator.SetFloat(m_directionHash, 1);
         ClampAnimatorTime();
+        onComplete?.Invoke();
     }
 
     public override void DeactivateEffect(System.Action onComplete)
     {
         m_animator.SetFloat(m_directionHash, -1);
         ClampAnimatorTime();
+        onComplete?.Invoke();
     }
 
     public override void SetDisappear(bool isDisappear)

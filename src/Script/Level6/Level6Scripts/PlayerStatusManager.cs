@@ -55,10 +55,18 @@ namespace OrthoIso
         void Start()
         {
             OnLevelStart();
+            Events.LevelStartEvent.AddListener(OnLevelStart);
+            Events.LevelFinishEvent.AddListener(OnLevelFinish);
+            Events.ViewTweeningEvent.AddListener(OnViewChange);
+            Events.BlockMoveEvent.AddListener(OnBlockMove);
         }
 
         private void OnDestroy()
         {
+            Events.LevelStartEvent.RemoveListener(OnLevelStart);
+            Events.LevelFinishEvent.RemoveListener(OnLevelFinish);
+            Events.ViewTweeningEvent.RemoveListener(OnViewChange);
+            Events.BlockMoveEvent.RemoveListener(OnBlockMove);
         }
 
         private void OnLevelStart()

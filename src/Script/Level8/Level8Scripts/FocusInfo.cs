@@ -9,7 +9,7 @@ namespace OrthoIso
         public Action onComplete;
         public FocusInfo next;
 
-        public FocusInfo(Vector3 p, Action act, FocusInfo info)
+        public FocusInfo(Vector3 p, Action act, FocusInfo info = null)
         {
             pos = p;
             onComplete = act;

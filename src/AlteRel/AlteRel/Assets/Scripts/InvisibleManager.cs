@@ -167,7 +167,7 @@ public class InvisibleManager : MonoBehaviour
             PrepareMover(mover);
         }
 
-        if (currView == View.TOP)
+        if (currView == View.ISO)
         {
             ValidateAllBlocks();
         }
@@ -206,7 +206,7 @@ public class InvisibleManager : MonoBehaviour
             }
         }
 
-        if (cameraController.currView == View.TOP)
+        if (cameraController.currView == View.ISO)
         {
             foreach (var block in blockDic.Values)
             {
@@ -332,7 +332,7 @@ public class InvisibleManager : MonoBehaviour
             return;
         }
 
-        if (cameraController.currView == View.TOP
+        if (cameraController.currView == View.ISO
             && mech.parentProjectable.isVisible == false)
         {
             mech.isVisible = false;
@@ -361,7 +361,7 @@ public class InvisibleManager : MonoBehaviour
         collectible.ResetProperty();
         var collScreen = new Vector2(collectible.screenCoord.x, collectible.screenCoord.y);
 
-        if ((cameraController.currView != View.TOP))
+        if ((cameraController.currView != View.ISO))
         {
             collScreen.y -= 1;
         }
@@ -393,7 +393,7 @@ public class InvisibleManager : MonoBehaviour
             if (oldDepth < blockScreen.z)
             {
                 
-                if (cameraController.currView == View.TOP)
+                if (cameraController.currView == View.ISO)
                 {
                     player.currBlock = oldBlock.myBlock;
                 }
@@ -407,7 +407,7 @@ public class InvisibleManager : MonoBehaviour
 
     private void ValidateAllBlocks()
     {
-        if (cameraController.currView != View.TOP)
+        if (cameraController.currView != View.ISO)
         {
             return;
         }
@@ -452,7 +452,7 @@ public class InvisibleManager : MonoBehaviour
         Vector2 projScreenCoord = new Vector2(proj.screenCoord.x, proj.screenCoord.y);
         Projectable coveringBlock = TryGetBlock(projScreenCoord);
 
-        if (coveringBlock != null && cameraController.currView != View.TOP)
+        if (coveringBlock != null && cameraController.currView != View.ISO)
         {
             Vector2 screenCoord = new Vector2(coveringBlock.screenCoord.x, coveringBlock.screenCoord.y);
 
@@ -645,7 +645,7 @@ public class InvisibleManager : MonoBehaviour
                     collectible.ProjectInvisible();
                 }
                 break;
-            case View.TOP:
+            case View.ISO:
                 var currBlockSave = player.nextBlock?.myProj ?? player.currBlock?.myProj;
                 var prevBlockSave = player.prevBlock?.myProj;
                 Vector3 playerScreenCoord = player.screenCoord;

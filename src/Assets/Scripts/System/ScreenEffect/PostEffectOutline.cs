@@ -131,7 +131,7 @@ public class PostEffectOutline : MonoBehaviour
             InitCommandBuffer();
         }
 
-        if (CameraController.Instance.currView == CamView.BLUE)
+        if (CameraController.Instance.currView == View.FRONT)
         {
             Shader.SetGlobalFloat(needRemoveOutlineId, 1);
         }

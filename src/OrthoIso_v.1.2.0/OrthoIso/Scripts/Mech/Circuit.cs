@@ -113,6 +113,59 @@ public class Circuit : Mech
         }
 
         ResetConnectivity();
+
+        circuits.Add(this);
+        if (circuits.Count == 1)
+        {
+            Events.ProjectionCompleteEvent.AddListener(UpdateConnections);
+        }
+    }
+
+    void OnDestroy()
+    {
+        circuits.Remove(this);
+        if (circuits.Count == 0)
+        {
+            Events.ProjectionCompleteEvent.RemoveListener(UpdateConnections);
+        }
+    }
+
+    static List<Circuit> circuits = new List<Circuit>();
+
+    /// <summary>
+    /// After a projection, spread the connection from the visible sources along the circuits whose ports meet on screen.
+    /// </summary>
+    static void UpdateConnections()
+    {
+        var connected = new HashSet<Circuit>();
+        var open = new Queue<Circuit>();
+        foreach (var c in circuits)
+        {
+            c.UpdatePorts();
+            if (c.mechType == MechType.Src && c.projectable.isVisible)
+            {
+                connected.Add(c);
+                open.Enqueue(c);
+            }
+        }
+
+        while (open.Count > 0)
+        {
+            var curr = open.Dequeue();
+            foreach (var c in circuits)
+            {
+                if (!connected.Contains(c) && c.IsVisible() && c.projectable.isVisible && curr.IsConnectedWith(c))
+                {
+                    connected.Add(c);
+                    open.Enqueue(c);
+                }
+            }
+        }
+
+        foreach (var c in circuits)
+        {
+            c.SetConnectivity(connected.Contains(c));
+        }
     }
 
     bool connectStatusChanged = false;

@@ -22,6 +22,19 @@ public class Dialogue : MonoBehaviour
 
     void Start()
     {
+        Events.ShowPageEvent.AddListener(SetDialogue);
+        Events.InJournalEvent.AddListener(OnInJournal);
+    }
+
+    void OnDestroy()
+    {
+        Events.ShowPageEvent.RemoveListener(SetDialogue);
+        Events.InJournalEvent.RemoveListener(OnInJournal);
+    }
+
+    void OnInJournal(bool inJournal)
+    {
+        if (!inJournal) { CloseDialogue(); }
     }
 
     private void SetRefs()
