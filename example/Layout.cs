@@ -33,16 +33,17 @@ public static class Layout
     public static void Level(Vector3Int playerStart, Vector3Int finishPos, View initView = View.FRONT)
     {
         Root = new GameObject("Root").transform;
+        // first, so that its Awake sets the camera's initView before the camera's Awake reads it
+        var map = new GameObject("MapInitiator").AddComponent<MapInitiator>();
+        map.playerStartPos = playerStart;
+        map.finishPos = finishPos;
+        map.initView = initView;
         Player();
         Finish();
         Camera();
         new GameObject("InvisibleManager", typeof(InvisibleManager));
         new GameObject("InputManager", typeof(InputManager));
         Hud();
-        var map = new GameObject("MapInitiator").AddComponent<MapInitiator>();
-        map.playerStartPos = playerStart;
-        map.finishPos = finishPos;
-        map.initView = initView;
     }
 
     /// <summary>Blocks on every cell from a to b.</summary>

@@ -27,6 +27,7 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
         public bool activeSelf => active;
+        public int layer { get; set; }
         public bool activeInHierarchy => active && !destroyed && (transform.parentT is null || transform.parentT.gameObject.activeInHierarchy);
         public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
 

@@ -239,9 +239,9 @@ namespace UnityEngine
                     pt[i] = (Mathf.Max(a.min[i], b.min[i]) + Mathf.Min(a.max[i], b.max[i])) * 0.5f;
                 }
                 Vector3 point = new Vector3(pt[0], pt[1], pt[2]);
-                Vector3 n = Axis(k, a.min[k] + a.max[k] < b.min[k] + b.max[k] ? -1f : 1f);
-                p.toA = Describe(b, a, point, n);
-                p.toB = Describe(a, b, point, -n);
+                float sign = a.min[k] + a.max[k] < b.min[k] + b.max[k] ? -1f : 1f;
+                p.toA = Describe(b, a, point, Axis(k, sign));
+                p.toB = Describe(a, b, point, Axis(k, -sign));
             }
             current[key] = p;
             events.Add((p, enter ? "Enter" : "Stay"));
@@ -290,7 +290,8 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
-                if (!c.enabled || (c.isTrigger && !triggers))
+                // Unity's default raycast mask leaves out layer 2, "Ignore Raycast".
+                if (!c.enabled || (c.isTrigger && !triggers) || c.gameObject.layer == 2)
                 {
                     continue;
                 }

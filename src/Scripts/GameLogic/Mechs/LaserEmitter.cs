@@ -66,7 +66,7 @@ public class LaserEmitter : Mech
         updateLaserDirty = false;
         var boxCollider = projectable.boxCollider;
         Vector3 laserDir = transform.up;
-        Vector3 boxColliderPos = transform.TransformPoint(new Vector3(boxCollider.center.x, boxCollider.center.y, boxCollider.center.z));
+        Vector3 boxColliderPos = transform.position;
         float length = maxLength;
 
         Vector3 rayPos = boxColliderPos - laserDir * 0.1f;
