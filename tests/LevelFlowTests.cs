@@ -26,13 +26,13 @@ public class LevelFlowTests
     {
         Var.prevLevelIdx = 9;
         Var.IsPlayMode = true;
-        Host.Start(S("Title", "1-1 A"), Build);
-        Assert.Equal(("Title", 0, false), (LevelLoader.GetCurrSceneName(), Var.prevLevelIdx, Var.IsPlayMode));
         var starts = Play.Count(Events.LevelStartEvent);
+        Host.Start(S("Title", "1-1 A"), Build);
+        Assert.Equal(("Title", 0, false, 1), (LevelLoader.GetCurrSceneName(), Var.prevLevelIdx, Var.IsPlayMode, starts()));
         Time.timeScale = 0;
         SceneManager.LoadScene(1);
         Host.Frame();
-        Assert.Equal((1, true, 1f), (starts(), Var.IsPlayMode, Time.timeScale));
+        Assert.Equal((2, true, 1f), (starts(), Var.IsPlayMode, Time.timeScale));
     }
 
     [Fact]
@@ -130,7 +130,6 @@ public class LevelFlowTests
     public void J5_PauseKeyAndHudButtonTogglePause()
     {
         Host.Start(S("1-1 A"), Build);
-        LevelLoader.LoadCurrScene();
         Play.Settle();
         var blur = CameraController.Instance.screenBlur;
         (bool, bool, bool) State() => (blur.needBlur, InputManager.moveLocked, Menu.activeSelf);

@@ -38,8 +38,10 @@ namespace UnityEngine
             Running = true;
             var methods = Initializers(layout);
             RunInitializers(methods, true);
-            SceneManager.LoadNow(0);
+            // as in Unity's player, sceneLoaded for the first scene comes after the AfterSceneLoad initializers
+            SceneManager.LoadNow(0, false);
             RunInitializers(methods, false);
+            SceneManager.RaiseLoaded(SceneManager.GetActiveScene());
         }
 
         internal static void Layout(Scene scene)

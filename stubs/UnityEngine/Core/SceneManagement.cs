@@ -102,7 +102,7 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void LoadNow(int index)
+        internal static void LoadNow(int index, bool raiseLoaded = true)
         {
             var roots = Array.FindAll(GameObject.Live(), g => g.transform.parentT is null && g.sceneHandle != DontDestroyHandle);
             foreach (var g in roots)
@@ -112,6 +112,11 @@ namespace UnityEngine.SceneManagement
             buildIndexOf[activeHandle] = index;
             var scene = new Scene(activeHandle);
             Host.Layout(scene);
+            if (raiseLoaded) RaiseLoaded(scene);
+        }
+
+        internal static void RaiseLoaded(Scene scene)
+        {
             if (sceneLoaded == null) return;
             foreach (UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
             {
