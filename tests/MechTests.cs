@@ -234,7 +234,7 @@ public class MechTests
         Assert.False(On(c));
     }
 
-    // M switches the magnet on, pulling the aligned metal onto its block, and off, dropping it.
+    // M switches the magnet on, pulling the aligned metal onto its block, and off, dropping it onto the block; fallen too low, it respawns.
     [Fact]
     public void J19_MagnetTogglesAttachingAndDroppingMetal()
     {
@@ -243,6 +243,7 @@ public class MechTests
         Play.Flat(6, () =>
         {
             m = Layout.Mech<Magnet>(Layout.Top(new Vector3Int(4, 0, 0)), "Magnet");
+            m.transform.parent.parent.GetComponent<BoxCollider>().isTrigger = false;
             var go = Layout.Child(Layout.Root, "Metal", typeof(BoxCollider), typeof(Projectable));
             go.transform.position = new Vector3(4, 3, 0);
             metal = go.AddComponent<Metal>();
@@ -257,7 +258,12 @@ public class MechTests
         Play.Hold(KeyCode.M, 0.05f);
         Assert.False(m.isActive);
         Assert.Equal(Layout.Root, metal.transform.parent);
-        Assert.False(metal.rigidbody.isKinematic);
+        Assert.True(metal.rigidbody.isKinematic);
+        Assert.Equal(2, map());
+        metal.transform.position = Vector3.down * 5;
+        Host.Frame();
+        Assert.Equal(new Vector3(4, 3, 0), metal.transform.position);
+        Assert.Equal(3, map());
     }
 
     // Appear targets start hidden (or shown when isDisappear), switch collider, projection and sounds, and stay locked until the effect ends.
