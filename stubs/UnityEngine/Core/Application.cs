@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Application, Debug and Screen (Unity engine, not available here).
-// Debug writes to stderr only when the UNITY_LOG environment variable is set; Application.logMessageReceived always sees it.
+// Debug writes to stderr only when the UNITY_LOG environment variable is set.
 using System;
 using System.IO;
 
@@ -9,9 +9,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-
         public static bool isPlaying => Host.Running;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath
@@ -28,8 +25,6 @@ namespace UnityEngine
                 return path;
             }
         }
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
     }
 
     public static class Debug
@@ -47,7 +42,6 @@ namespace UnityEngine
         {
             if (Environment.GetEnvironmentVariable("UNITY_LOG") != null)
                 Console.Error.WriteLine($"[{type}] {message}" + (stackTrace.Length > 0 ? "\n" + stackTrace : ""));
-            Application.RaiseLog(message, stackTrace, type);
         }
     }
 

@@ -32,7 +32,6 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current { get; set; }
     }
 
     public class BaseEventData

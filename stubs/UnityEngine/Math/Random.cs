@@ -5,12 +5,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random rng = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            rng = new System.Random(seed);
-        }
+        static readonly System.Random rng = new System.Random();
 
         // In [0, 1], both ends included.
         public static float value => rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);
