@@ -103,6 +103,36 @@ public class PlayerTests
         Assert.True(P.isInAir);
         Assert.Null(P.currBlock);
         Assert.True(Anim.GetBool("Fall"));
+
+        // A jump while pushing against a one-block step slides up its wall and lands on its top.
+        Play.Start(() =>
+        {
+            Layout.Level(new Vector3Int(0, 1, 0), new Vector3Int(8, 1, 0));
+            Layout.Path(new Vector3Int(-1, 0, 0), new Vector3Int(3, 0, 0));
+            Layout.Path(new Vector3Int(2, 1, 0), new Vector3Int(3, 1, 0));
+        });
+        Play.Settle();
+        Host.Press(KeyCode.D);
+        Host.Advance(0.5f);
+        Assert.InRange(P.transform.position.x, 1.1f, 1.3f);
+        Play.Hold(KeyCode.Space, 0.1f);
+        for (int i = 0; i < 60 && P.transform.position.x < 1.6f; i++) Host.Frame();
+        Host.Release(KeyCode.D);
+        Host.Advance(1f);
+        Assert.Equal(1.75f, P.transform.position.y, 2);
+        Assert.Contains(Layout.Top(new Vector3Int(2, 1, 0)).GetComponent<Quad>(), P.topSet);
+
+        // Walking off a pillar into a one-block gap, pressed against the far wall, slides down it to the gap's floor.
+        Play.Start(() =>
+        {
+            Layout.Level(new Vector3Int(0, 4, 0), new Vector3Int(8, 1, 0));
+            Layout.Path(new Vector3Int(0, -1, 0), new Vector3Int(0, 3, 0));
+            Layout.Path(new Vector3Int(1, -1, 0), new Vector3Int(1, -1, 0));
+            Layout.Path(new Vector3Int(2, -1, 0), new Vector3Int(2, 5, 0));
+        });
+        Play.Settle();
+        Play.Hold(KeyCode.D, 2f);
+        Assert.Equal("Block (1, -1, 0)", P.currBlock?.name);
     }
 
     [Fact] // Below deathY-1 the player respawns on the previous block's top (Var.RespawnPrevBlock) or at the spawn point, dither 0 back to 1.
@@ -129,6 +159,24 @@ public class PlayerTests
                 Assert.Equal(prev ? "Block (2, 0, 0)" : "Block (0, 0, 0)", P.currBlock?.name);
                 Assert.True(P.meshGO.activeSelf);
                 Assert.Equal(1f, Shader.GetGlobalFloat("_PlayerDitherPercent"));
+
+                // Dropped onto a lower pad, landing across two of its blocks, and walked off its far end: falls, dies, respawns on the pad's last block.
+                Play.Start(() =>
+                {
+                    Layout.Level(new Vector3Int(-1, 1, 1), new Vector3Int(9, 1, 1));
+                    Layout.Path(new Vector3Int(-1, 0, 1), new Vector3Int(1, 0, 1));
+                    Layout.Path(new Vector3Int(2, -2, 1), new Vector3Int(4, -2, 1));
+                });
+                Play.Settle();
+                Assert.Equal(-2, P.deathY);
+                var blocks = new List<string>();
+                Host.Press(KeyCode.D);
+                for (int i = 0; i < 400 && P.transform.position.x < 4.8f; i++, Host.Frame()) blocks.Add(P.currBlock?.name);
+                Host.Release(KeyCode.D);
+                Assert.Contains("Block (2, -2, 1)", blocks);
+                Assert.True(P.isInAir);
+                Host.Advance(3f);
+                Assert.Equal(prev ? "Block (4, -2, 1)" : "Block (-1, 0, 1)", P.currBlock?.name);
             }
         }
         finally

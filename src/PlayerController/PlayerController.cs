@@ -478,7 +478,7 @@ public class PlayerController : MonoBehaviour {
 		Quad tempQuad = null;
 		if (tempAdd) {
 			tempQuad = currBlock.GetQuad (QuadDir.TOP);
-			topSet.Remove (tempQuad);
+			tempAdd = topSet.Remove (tempQuad);
 		}
 
 		if (currBlock != null && prevBlock != currBlock) {

@@ -38,6 +38,7 @@ namespace UnityEngine
 
         public static void Simulate(float step)
         {
+            var moves = new Dictionary<Rigidbody, Vector3>();
             foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
             {
                 Vector3 v = rb.velocity + rb.pendingVelocityChange + rb.pendingAcceleration * step;
@@ -51,13 +52,22 @@ namespace UnityEngine
                     v += gravity * step;
                 }
                 rb.velocity = v = new Vector3(rb.Frozen(0) ? 0f : v.x, rb.Frozen(1) ? 0f : v.y, rb.Frozen(2) ? 0f : v.z);
-                if (v.sqrMagnitude > 0f)
-                {
-                    rb.transform.position += v * step;
-                }
+                moves[rb] = v * step;
             }
-            List<Shape> shapes = Gather();
-            Resolve(shapes);
+            // One axis at a time, the horizontal ones first, so that a body pressed against a wall slides along it.
+            List<Shape> shapes = null;
+            foreach (int axis in new[] { 0, 2, 1 })
+            {
+                foreach (KeyValuePair<Rigidbody, Vector3> m in moves)
+                {
+                    if (Get(m.Value, axis) != 0f)
+                    {
+                        m.Key.transform.position += Axis(axis, Get(m.Value, axis));
+                    }
+                }
+                shapes = Gather();
+                Resolve(shapes, axis, moves);
+            }
             Report(shapes);
         }
 
@@ -88,7 +98,7 @@ namespace UnityEngine
             return shapes;
         }
 
-        static void Resolve(List<Shape> shapes)
+        static void Resolve(List<Shape> shapes, int axis, Dictionary<Rigidbody, Vector3> moves)
         {
             var bodies = new Dictionary<Rigidbody, List<Shape>>();
             foreach (Shape s in shapes)
@@ -105,6 +115,7 @@ namespace UnityEngine
             foreach (KeyValuePair<Rigidbody, List<Shape>> body in bodies)
             {
                 Rigidbody rb = body.Key;
+                float travel = moves.TryGetValue(rb, out Vector3 move) ? Mathf.Abs(Get(move, axis)) : 0f;
                 float[] total = new float[3], v = { rb.velocity.x, rb.velocity.y, rb.velocity.z }, d = new float[3];
                 for (int iter = 0; iter < 4; iter++)
                 {
@@ -121,7 +132,7 @@ namespace UnityEngine
                             for (int i = 0; i < 3; i++)
                             {
                                 d[i] = Mathf.Min(s.max[i] - o.min[i], o.max[i] - s.min[i]);
-                                if (d[i] <= 0f)
+                                if (d[i] <= Eps)
                                 {
                                     k = -2;
                                     break;
@@ -135,6 +146,8 @@ namespace UnityEngine
                             {
                                 continue;
                             }
+                            // an overlap that the move along this axis made is pushed back along it
+                            k = !rb.Frozen(axis) && d[axis] <= travel + Eps ? axis : k;
                             float sign = s.min[k] + s.max[k] < o.min[k] + o.max[k] ? -1f : 1f;
                             foreach (Shape t in body.Value)
                             {
