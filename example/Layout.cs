@@ -66,6 +66,8 @@ public static class Layout
     public static GameObject Block(Vector3Int pos, params Type[] extra)
     {
         var go = new GameObject("Block " + pos);
+        // held inactive until its quads are in place, so that every Awake sees the whole block, as in a scene
+        go.SetActive(false);
         go.transform.parent = Root;
         go.transform.position = pos;
         go.AddComponent<BoxCollider>().isTrigger = true;
@@ -73,7 +75,10 @@ public static class Layout
         {
             go.AddComponent(t);
         }
-        go.AddComponent<Block>();
+        if (go.GetComponent<Block>() == null)
+        {
+            go.AddComponent<Block>();
+        }
         foreach (var (dir, euler) in Quads)
         {
             var q = new GameObject(dir.ToString());
@@ -86,6 +91,7 @@ public static class Layout
             q.AddComponent<Quad>();
             Child(q.transform, "Mesh", typeof(MeshFilter), typeof(MeshRenderer));
         }
+        go.SetActive(true);
         return go;
     }
 

@@ -79,7 +79,7 @@ public class CollectibleAndEffectTests
         return h;
     }
 
-    // A FRONT hint fades in with the keyboard material and ratio facing the camera, fades out on leaving; a LEFT hint stays hidden; carrying rescales.
+    // A FRONT hint fades in with the keyboard material and ratio facing the camera, fades out on leaving; a LEFT hint stays hidden; carrying keeps its world scale at one.
     [Fact]
     public void J24_HintFadesInForItsViewAndFadesOutOnLeaving()
     {
@@ -103,7 +103,8 @@ public class CollectibleAndEffectTests
         Assert.False(left.myQuad.enabled);
         Assert.False(quad.enabled);
         Assert.Equal(0, quad.sharedMaterial.color.a);
-        left.transform.localScale = Vector3.one * 0.5f;
+        left.transform.parent.localScale = Vector3.one * 0.5f;
+        Events.CarryChangeEvent.Invoke(CarryState.Carrying);
         Events.CarryChangeEvent.Invoke(CarryState.Carrying);
         Assert.Equal(Vector3.one * 2, left.transform.localScale);
         Assert.Equal(Vector3.one, front.transform.localScale);

@@ -39,7 +39,7 @@ public class Rotator : MonoBehaviour, ITarget
         isRotated = rotated;
 
         block.myProj.ResetInvisible();
-        tween?.Kill();
+        tween?.Kill(true);
         Quaternion start = transform.rotation;
         Quaternion end = rotated ? originRot * Quaternion.Euler(0, 90, 0) : originRot;
         float t = 0;

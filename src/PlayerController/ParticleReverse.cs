@@ -42,6 +42,7 @@ public class ParticleReverse : MonoBehaviour {
 	public void ActivateEffect (Action activateAction) {
 		m_activateOnComplete = activateAction;
 		if (simulationTime == 0f) {
+			activateAction?.Invoke ();
 			return;
 		}
 		particleRunning = true;
@@ -55,6 +56,7 @@ public class ParticleReverse : MonoBehaviour {
 	public void DeactivateEffect (Action deactivateAction) {
 		m_deactivateOnComplete = deactivateAction;
 		if (simulationTime == duration) {
+			deactivateAction?.Invoke ();
 			return;
 		}
 		particleRunning = true;
@@ -103,8 +105,10 @@ public class ParticleReverse : MonoBehaviour {
 		}
 		if (time < 0.01f) {
 			Appear ();
-			if (m_activateOnComplete != null)
+			if (m_activateOnComplete != null) {
 				m_activateOnComplete ();
+				m_activateOnComplete = null;
+			}
 		}
 		if (time >= duration && m_deactivateOnComplete != null) {
 			m_deactivateOnComplete ();

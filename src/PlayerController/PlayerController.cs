@@ -504,6 +504,10 @@ public class PlayerController : MonoBehaviour {
 		carryState = state;
 		if (carryState == CarryState.ReadyToCarry)
 		{
+			if (carryable != null && carryable != block)
+			{
+				carryable.ShowHint(false);
+			}
 			block.ShowHint(true);
 		}
 		else

@@ -12,11 +12,17 @@ public class UIWater : MonoBehaviour
 
     void Awake()
     {
-        m_mat = GetComponent<RawImage>().material;
+        var image = GetComponent<RawImage>();
+        m_mat = image.material = Instantiate(image.material);
         InvokeRepeating("RandomClick", 0, 4);
     }
 
 
+
+    void OnDestroy()
+    {
+        Destroy(m_mat);
+    }
 
     void RandomClick()
     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using System.Reflection;
+using System.Globalization;
 using UnityEngine.UI;
 
 namespace OrthoIso
@@ -292,9 +293,9 @@ namespace OrthoIso
 
             var sArray = sVector.Split(',');
             return new Vector3(
-                float.Parse(sArray[0]),
-                float.Parse(sArray[1]),
-                float.Parse(sArray[2])
+                float.Parse(sArray[0], CultureInfo.InvariantCulture),
+                float.Parse(sArray[1], CultureInfo.InvariantCulture),
+                float.Parse(sArray[2], CultureInfo.InvariantCulture)
                 );
         }
 

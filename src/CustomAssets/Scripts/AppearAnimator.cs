@@ -38,6 +38,6 @@ public class AppearAnimator : AppearEffect
 
     public override void SetDisappear(bool isDisappear)
     {
-        m_animator.SetFloat("Direction", -1);
+        m_animator.SetFloat("Direction", isDisappear ? -1 : 1);
     }
 }

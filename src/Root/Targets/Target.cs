@@ -29,6 +29,7 @@ public struct Target
 
     public void CallMethod(string func)
     {
+        if (obj == null) { return; }
         if(type == null)
         {
             type = obj.GetType();

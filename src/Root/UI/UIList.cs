@@ -58,7 +58,7 @@ public class UIList : MonoBehaviour
         savedInput = input;
     }
 
-    void HandleInput(Vector2 input)
+    void HandleInput(Vector2 input, int skipped = 0)
     {
         int len = selectList.Count;
 
@@ -86,9 +86,10 @@ public class UIList : MonoBehaviour
 
         if (selectIdx < 0 || selectIdx >= selectList.Count) { return; }
         var cbutton = selectList[selectIdx].GetComponent<UIButton>();
-        if(cbutton && !cbutton.interactable && Mathf.Abs(input.y) > Var.UIJoystickDead)
+        // skips a button that can't be pressed, and stops once every entry was passed
+        if(cbutton && !cbutton.interactable && Mathf.Abs(input.y) > Var.UIJoystickDead && skipped + 1 < len)
         {
-            HandleInput(savedInput);
+            HandleInput(savedInput, skipped + 1);
         }
     }
 

@@ -20,6 +20,14 @@ public class PostEffectBase : MonoBehaviour {
 		}
 	}
 
+	void OnDestroy()
+	{
+		if (_material != null)
+		{
+			DestroyImmediate(_material);
+		}
+	}
+
 	protected Material GenerateMaterial(Shader shader)
 	{
 		if (shader == null)

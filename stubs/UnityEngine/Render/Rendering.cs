@@ -18,5 +18,7 @@ namespace UnityEngine.Rendering
         public void SetRenderTarget(RenderTargetIdentifier rt) { }
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor) { }
         public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1) { }
+        // Frees the buffer's native resources; the stand-in holds none.
+        public void Release() { }
     }
 }

@@ -36,6 +36,9 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
 
+        // Frees the texture's memory on the GPU; the stand-in holds none.
+        public void Release() { }
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
             int i = s_Free.FindIndex(t => t != null && t.width == width && t.height == height && t.depth == depthBuffer && t.format == format);

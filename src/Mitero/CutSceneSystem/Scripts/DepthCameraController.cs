@@ -27,6 +27,14 @@ public class DepthCameraController : MonoBehaviour
         depthCamera.targetTexture = depthTexture;
     }
 
+    void OnDestroy()
+    {
+        if (depthTexture != null)
+        {
+            depthTexture.Release();
+        }
+    }
+
     void OnPreRender()
     {
         transform.position = CameraController.Instance.transform.position;

@@ -211,7 +211,14 @@ public class CameraController : MonoBehaviour
         switch (currView)
         {
             case View.ISO:
-                return View.LEFT;
+                if (!InputManager.leftViewLocked)
+                {
+                    return View.LEFT;
+                }
+                else
+                {
+                    return View.FRONT;
+                }
             case View.FRONT:
                 if (!InputManager.isoViewLocked)
                 {

@@ -36,7 +36,7 @@ public class Appear : MonoBehaviour, ITarget
 
             // hides mesh
             _myProj.HideMesh();
-        } else {
+        } else if (_effect != null) {
             _effect.SetDisappear(isDisappear);
         }
     }
@@ -124,7 +124,10 @@ public class Appear : MonoBehaviour, ITarget
 
         Events.SEOnceEvent.Invoke(SoundType.Disappear);
 
-        _effect.DeactivateEffect(null);
+        if (_effect != null)
+        {
+            _effect.DeactivateEffect(null);
+        }
     }
     
     void SetMechLocked(bool isLocked)

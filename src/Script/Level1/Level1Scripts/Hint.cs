@@ -198,7 +198,8 @@ namespace OrthoIso
                     break;
                 case CarryState.Carrying:
                     Vector3 ls = transform.lossyScale;
-                    transform.localScale = new Vector3(1 / ls.x, 1 / ls.y, 1 / ls.z);
+                    Vector3 s = transform.localScale;
+                    transform.localScale = new Vector3(s.x / ls.x, s.y / ls.y, s.z / ls.z);
                     break;
                 default:
                     return;

@@ -68,6 +68,7 @@ namespace OrthoIso
         {
             button.onClick.RemoveListener(LoadLevel);
             button.onHover.RemoveListener(OnHover);
+            Destroy(image.material);
         }
 
         void LoadLevel()

@@ -80,7 +80,11 @@ public class AppearParticleUnit : MonoBehaviour
     {
         m_activateOnComplete = action;
 
-        if (simulationTime == 0f) return;
+        if (simulationTime == 0f)
+        {
+            action?.Invoke();
+            return;
+        }
         particleRunning = true;
         simulationSpeedScale = 1f;
     }
@@ -89,7 +93,11 @@ public class AppearParticleUnit : MonoBehaviour
     {
         m_deactivateOnComplete = action;
         
-        if (simulationTime == duration) return;
+        if (simulationTime == duration)
+        {
+            action?.Invoke();
+            return;
+        }
         particleRunning = true;
         simulationSpeedScale = -1f;
 

@@ -115,7 +115,7 @@ public class Magnet : Mech, ITarget
                         continue;
                     }
 
-                    break;
+                    return;
                 }
             }
 
@@ -157,7 +157,7 @@ public class Magnet : Mech, ITarget
             return false;
         }
 
-        return Vector2.Dot(((Vector2)v1).normalized, ((Vector2)v2).normalized) == 1;
+        return Mathf.Approximately(Vector2.Dot(((Vector2)v1).normalized, ((Vector2)v2).normalized), 1);
     }
 
 }

@@ -163,7 +163,7 @@ public class Piece : Mech
                     cm += position;
                 }
 
-                cm /= positions.Count;
+                cm = positions.Count > 0 ? cm / positions.Count : transform.position;
                 var player = transform.position;
                 switch (focusType)
                 {

@@ -80,6 +80,7 @@ public class PostEffectOutline : MonoBehaviour
             return;
         }
 
+        cmdBuf?.Release();
         cmdBuf = new CommandBuffer();
         cmdBuf.SetRenderTarget(outlineBaseTexture);
         cmdBuf.ClearRenderTarget(true, true, Color.black);
@@ -117,12 +118,21 @@ public class PostEffectOutline : MonoBehaviour
     {
         if (outlineBaseTexture == null || outlineBaseTexture.width != source.width || outlineBaseTexture.height != source.height)
         {
+            if (outlineBaseTexture != null)
+            {
+                outlineBaseTexture.Release();
+            }
             outlineBaseTexture = new RenderTexture(source.width, source.height, 0, source.format);
+            cmdBuf?.Release();
             cmdBuf = null;
         }
 
         if (outlineBlurred == null || outlineBlurred.width != source.width || outlineBlurred.height != source.height)
         {
+            if (outlineBlurred != null)
+            {
+                outlineBlurred.Release();
+            }
             outlineBlurred = new RenderTexture(source.width, source.height, 0, source.format);
         }
 
@@ -140,7 +150,10 @@ public class PostEffectOutline : MonoBehaviour
             Shader.SetGlobalFloat(needRemoveOutlineId, -1);
         }
 
-        Graphics.ExecuteCommandBuffer(cmdBuf);
+        if (cmdBuf != null)
+        {
+            Graphics.ExecuteCommandBuffer(cmdBuf);
+        }
         PostEffectUtility.GaussianBlur(outlineBaseTexture, outlineBlurred, blurRadius, downSample, iteration);
         OutLineMat.SetTexture(sceneTexId, source);
         OutLineMat.SetTexture("_BaseTex", outlineBaseTexture);

@@ -59,7 +59,7 @@ public class ConfigData
 
     public object Read(string key)
     {
-        var val = configDict[key];
+        configDict.TryGetValue(key, out var val);
         if (val != null)
         {
             return val.GetVal();
@@ -103,7 +103,7 @@ public class ConfigData
                 ab = AssetBundle.LoadFromFile(abPath);
             }
             // load from the streaming assets bundle
-            str = ab.LoadAsset<TextAsset>(configName + ".json").text;
+            str = ab?.LoadAsset<TextAsset>(configName + ".json")?.text;
             fromStreamingAssets = true;
         }
         else

@@ -81,6 +81,10 @@ public class Button : Mech
         {
             return;
         }
+        if (!triggers.Contains(other))
+        {
+            return;
+        }
         Transform p = other.transform.parent;
         Carryable carry = p ? p.GetComponent<Carryable>() : null;
         if (other.GetComponent<PlayerController>() || carry != null)
@@ -147,7 +151,10 @@ public class Button : Mech
         myProj.isLockedByAppear = true; //could change to volume later, but for appear should be sufficient
         collider.size = Vector3.zero;
         DisableOutline();
-        buttonCap.gameObject.SetActive(false);
+        if (buttonCap)
+        {
+            buttonCap.gameObject.SetActive(false);
+        }
 
         foreach (var ps in GetComponentsInChildren<ParticleSystem>())
         {

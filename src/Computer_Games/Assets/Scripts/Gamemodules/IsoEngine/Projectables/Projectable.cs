@@ -247,7 +247,7 @@ public class Projectable : MonoBehaviour
         }
 
         // ^ END MOVE PLAYER TO LAST POS
-        if (Mathf.Abs(posDelta.x - 1) < float.Epsilon && Mathf.Abs(posDelta.z - 1) < float.Epsilon)
+        if (Mathf.Approximately(posDelta.x, 1) && Mathf.Approximately(posDelta.z, 1))
         {
             return;
         }
