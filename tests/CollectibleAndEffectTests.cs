@@ -156,7 +156,7 @@ public class CollectibleAndEffectTests
             Layout.Child(animated.transform, "Door", typeof(Animator));
             var s = Layout.Child(Layout.Root, "Seed", typeof(MeshFilter), typeof(MeshRenderer));
             var main = Layout.Child(s.transform, "Particle", typeof(ParticleSystem)).GetComponent<ParticleSystem>().main;
-            main.duration = 0.5f;
+            main.duration = 0.505f;
             seed = s.AddComponent<ParticleReverse>();
         });
         var unit = particle.transform.Find("AppearFx");
@@ -188,6 +188,8 @@ public class CollectibleAndEffectTests
         Assert.False(animated.GetComponent<Projectable>().isLockedByAppear);
         animated.Deactivate();
         Assert.Equal(-1, animator.GetFloat("Direction"));
+        animated.GetComponent<AppearAnimator>().SetDisappear(false);
+        Assert.Equal(1, animator.GetFloat("Direction"));
 
         var seedMesh = seed.GetComponent<MeshRenderer>();
         int grown = 0, gone = 0;
@@ -282,5 +284,10 @@ public class CollectibleAndEffectTests
         Host.Advance(4.2f - Time.time);
         Assert.Equal((Time.time - 4) * 0.3f, mat.GetFloat("_curWaveDis"), 1);
         Assert.NotEqual(start, mat.GetVector("_startPos"));
+
+        // without a player the outline still renders the scene
+        Play.Start(() => Layout.Camera());
+        Host.Frame();
+        Assert.NotNull(CameraController.Instance.GetComponent<PostEffectOutline>().OutLineMat.GetTexture("_BaseTex"));
     }
 }

@@ -193,6 +193,19 @@ public class MechTests
         Assert.Single(se, SoundType.PieceCombine);
         Host.Advance(2 * Var.FocusTime + 3 * Var.FocusWaitTime + 1);
         Assert.True(On(a));
+
+        // with only pieces of its family as targets, a Target focus goes to the piece itself
+        Play.Flat(6, () =>
+        {
+            Layout.Block(new Vector3Int(3, 1, 2));
+            var top = Layout.Mech<Piece>(Q(3, 1, 2, "FRONT"), "Top");
+            top.mechType = Piece.MechType.Top;
+            b = Layout.Mech<Piece>(Q(3, 0, 0, "FRONT"), "Bottom");
+            b.focusType = FocusEnum.Target;
+            b.targets.Add(new Target { obj = top });
+            focus = Play.Record(Events.FocusEvent);
+        });
+        Assert.True(b.transform.position == Assert.Single(focus).pos);
     }
 
     // Pieces combine once, only when lined up in a view they face and with the same rotation.
@@ -264,6 +277,37 @@ public class MechTests
         Host.Frame();
         Assert.Equal(new Vector3(4, 3, 0), metal.transform.position);
         Assert.Equal(3, map());
+    }
+
+    // A block between the magnet and the metal stops the pull; a metal in line on a screen diagonal is pulled.
+    [Fact]
+    public void J19_MagnetObstacleAndDiagonalRules()
+    {
+        Magnet m = null;
+        Metal metal = null;
+        void Magnet(Vector3Int block, string quad, float turn, Vector3 metalPos, bool blocked)
+        {
+            Play.Flat(6, () =>
+            {
+                m = Layout.Mech<Magnet>(Q(block.x, block.y, block.z, quad), "Magnet");
+                m.transform.localRotation = Quaternion.Euler(0, 0, turn);
+                if (blocked)
+                {
+                    Layout.Block(new Vector3Int(4, 2, 0));
+                }
+                var go = Layout.Child(Layout.Root, "Metal", typeof(BoxCollider), typeof(Projectable));
+                go.transform.position = metalPos;
+                metal = go.AddComponent<Metal>();
+            });
+        }
+        Magnet(new Vector3Int(4, 0, 0), "TOP", 0, new Vector3(4, 3, 0), true);
+        Play.Hold(KeyCode.M, 0.05f);
+        Assert.True(m.isActive);
+        Assert.Equal(Layout.Root, metal.transform.parent);
+
+        Magnet(new Vector3Int(5, 0, 0), "RIGHT", 45, new Vector3(7, 2, 0), false);
+        Play.Hold(KeyCode.M, 0.05f);
+        Assert.Equal(m.parentProj.transform, metal.transform.parent);
     }
 
     // Appear targets start hidden (or shown when isDisappear), switch collider, projection and sounds, and stay locked until the effect ends.
@@ -338,9 +382,16 @@ public class MechTests
         Assert.Equal(0f, r.transform.eulerAngles.y, 1);
         Assert.Equal(QuadDir.FRONT, r.GetComponent<Block>().quadList.Single(q => q.name == "FRONT").myDir);
         Assert.Equal(2, moved());
+
+        // turned back before the turn ends, the quads keep the block's directions
+        r.Activate();
+        Host.Advance(0.1f);
+        r.Deactivate();
+        Host.Advance(0.6f);
+        Assert.All(r.GetComponent<Block>().quadList, q => Assert.Equal(Quad.GetQuadByUp(q.transform.up), q.myDir));
     }
 
-    // Target switches its object through ITarget and by method name, ignores a missing object or method, and lists the target types.
+    // Target switches its object through ITarget and by method name, ignores a missing object or method (by either), and lists the target types.
     [Fact]
     public void J22_TargetSwitchesThroughITargetAndByName()
     {
@@ -353,6 +404,7 @@ public class MechTests
         Assert.True(On(c));
         t.CallMethod("NoSuchMethod");
         new Target().Activate();
+        new Target().CallMethod("Activate");
         Assert.Equal(new[] { "Appear", "Mover", "Rotator", "Crumble", "Magnet" }, Target.TargetTypeNameList);
     }
 }

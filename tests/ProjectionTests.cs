@@ -1,3 +1,4 @@
+using System.Globalization;
 using OrthoIso;
 using UnityEngine;
 using UnityEngine.UI;
@@ -92,6 +93,10 @@ public class ProjectionTests
             Host.Advance(0.1f);
             Assert.NotEqual(rest, Cam.transform.position);
             Assert.Equal(18, tweening.Count);
+
+            Assert.Equal(View.ISO, Turn(KeyCode.E));
+            InputManager.leftViewLocked = true;
+            Assert.Equal(View.FRONT, Turn(KeyCode.Q));
         }
         finally
         {
@@ -196,6 +201,13 @@ public class ProjectionTests
         Near(new Vector2(1, -1) / Mathf.Sqrt(2), Utility.RotateVec2ByAngle(new Vector2(0.95f, 0.3f).normalized, -45));
         Near(new Vector3(0, 90, -90), Utility.RoundEuler90(new Vector3(44, 46, -100)));
         Near(new Vector3(1, 2.5f, -3), Utility.GetVec3ByString("(1, 2.5, -3)"));
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Near(new Vector3(1, 2.5f, -3), Utility.GetVec3ByString(new Vector3(1, 2.5f, -3).ToString()));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
 
         Assert.True(Utility.TryGetField(Cam, "currView", out var view2));
         Assert.Equal(View.LEFT, view2);

@@ -9,7 +9,7 @@ using Xunit;
 
 public class UiAndDataTests
 {
-    // In the pause menu, up/down move the selector with wrapping, left/right turn the volume slider, confirm resumes with the press SE.
+    // In the pause menu, up/down move the selector with wrapping, left/right turn the volume slider, confirm resumes with the press SE; buttons that can't be pressed are skipped.
     [Fact]
     public void J31_UIListMovesSelectorWithWrapTurnsSliderAndConfirmsButton()
     {
@@ -39,6 +39,20 @@ public class UiAndDataTests
             Assert.Contains(SoundType.UIButtonPress, se);
             Assert.False(list.gameObject.activeInHierarchy);
             Assert.False(InputManager.moveLocked);
+
+            // a list of buttons that can't be pressed keeps its selection
+            var menu = Layout.Child(null, "Menu", typeof(RectTransform));
+            var selector = Layout.Child(menu.transform, "Selector", typeof(RectTransform)).transform;
+            foreach (var y in new[] { 100, 0 })
+            {
+                var b = Layout.Child(menu.transform, "B" + y, typeof(RectTransform), typeof(UIButton));
+                b.transform.localPosition = new Vector3(0, y, 0);
+                b.GetComponent<UIButton>().interactable = false;
+            }
+            menu.AddComponent<UIList>();
+            Events.UIMoveInputEvent.Invoke(Vector2.down);
+            Host.Frame();
+            Assert.Equal(100, selector.localPosition.y);
         }
         finally { ConfigManager.AudioConfig.Write("MasterVolume", master); }
     }
@@ -145,7 +159,7 @@ public class UiAndDataTests
         finally { ConfigManager.LevelConfig.Write("CurrLevel", saved); }
     }
 
-    // With no saved file the bundle is loaded and saved; typed values, Remove and TrySaveConfig persist, and the saved file wins.
+    // With no saved file the bundle is loaded and saved; typed values, Remove and TrySaveConfig persist, and the saved file wins; a config in neither fails to load.
     [Fact]
     public void J37_ConfigFallsBackToShippedBundleKeepsTypedValuesAndSavedFileWins()
     {
@@ -167,6 +181,7 @@ public class UiAndDataTests
             Assert.True(e.LoadConfig());
             Assert.Equal(("text", 7, 0.25f, new Vector3(1.5f, -2, 3.25f)), (e.Read<string>("S"), e.Read<int>("I"), e.Read<float>("F"), e.Read<Vector3>("V")));
             Assert.Null(e.Read<string>("Journal_1"));
+            Assert.False(new ConfigData("NoSuchConfig").LoadConfig());
         }
         finally { File.Delete(d.PersistPath); }
     }
