@@ -294,7 +294,7 @@ public class Circuit : Mech
         Vector3 targetsCenter = Vector3.zero;
 
         int count = 0;
-        Vector3 targetPos;
+        Vector3 selfPos;
         foreach (var target in targets)
         {
             if (focusType != OrthoIso.FocusEnum.Both)
@@ -307,19 +307,19 @@ public class Circuit : Mech
         }
 
         targetsCenter /= count;
-        targetPos = transform.position;
+        selfPos = transform.position;
 
         switch (focusType)
         {
             case OrthoIso.FocusEnum.Self:
-                Events.FocusEvent.Invoke(new OrthoIso.FocusInfo(targetPos, (System.Action)TryDisappear + ActivateTargets));
+                Events.FocusEvent.Invoke(new OrthoIso.FocusInfo(selfPos, (System.Action)TryDisappear + ActivateTargets));
                 break;
             case OrthoIso.FocusEnum.Target:
                 TryDisappear();
                 Events.FocusEvent.Invoke(new OrthoIso.FocusInfo(targetsCenter, ActivateTargets));
                 break;
             case OrthoIso.FocusEnum.Both:
-                Events.FocusEvent.Invoke(new OrthoIso.FocusInfo(targetPos, TryDisappear, new OrthoIso.FocusInfo(targetsCenter, ActivateTargets)));
+                Events.FocusEvent.Invoke(new OrthoIso.FocusInfo(selfPos, TryDisappear, new OrthoIso.FocusInfo(targetsCenter, ActivateTargets)));
                 break;
             default:
                 break;

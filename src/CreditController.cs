@@ -57,7 +57,7 @@ public class CreditController : MonoBehaviour
     {
         if(Input.anyKeyDown)
         {
-            LevelLoader.LoadTitileScene();
+            LevelLoader.LoadTitleScene();
         }
     }
 }

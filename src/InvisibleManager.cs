@@ -681,8 +681,8 @@ public class InvisibleManager : MonoBehaviour
                     if (currBlockSave != null)
                     {
                         Vector3 playerAccMovement = player.transform.position - prevBlockSave.transform.position;
-                        int yoffset = GetPlayerMovingDirection(playerAccMovement);
-                        if (yoffset != 0 && !ValidateJumpingBlock(currBlockSave, prevBlockSave, yoffset, playerDepth))
+                        int movingDirection = GetPlayerMovingDirection(playerAccMovement);
+                        if (movingDirection != 0 && !ValidateJumpingBlock(currBlockSave, prevBlockSave, movingDirection, playerDepth))
                         {
                             currBlockSave = null;
                         }
@@ -719,12 +719,12 @@ public class InvisibleManager : MonoBehaviour
                             pair = stack.Last();
                             currBlock = pair.Key;
                             parent = pair.Value;
-                            foreach (Projectable neightbour in currBlock.myNeighbours)
+                            foreach (Projectable neighbour in currBlock.myNeighbours)
                             {
-                                if (!parent.Contains(neightbour))
+                                if (!parent.Contains(neighbour))
                                 {
-                                    parent.Add(neightbour);
-                                    if (visited.Contains(neightbour))
+                                    parent.Add(neighbour);
+                                    if (visited.Contains(neighbour))
                                     {
                                         // neighbor has visited before, loop detection hit at neighbour node
                                         tmpLoopList.Clear();
@@ -732,7 +732,7 @@ public class InvisibleManager : MonoBehaviour
                                         // rollback nodes in a queue-like structure until neightbor node is 
                                         // at first
                                         System.Collections.Generic.LinkedListNode<KeyValuePair<Projectable, HashSet<Projectable>>> stackNode = stack.Last;
-                                        while (stackNode.Value.Key != neightbour)
+                                        while (stackNode.Value.Key != neighbour)
                                         {
                                             tmpLoopList.AddFirst(stackNode.Value.Key);
 
@@ -805,8 +805,8 @@ public class InvisibleManager : MonoBehaviour
                                         // keep scanning :) 
                                         
 
-                                        visited.Add(neightbour);
-                                        stack.AddLast(new KeyValuePair<Projectable, HashSet<Projectable>>(neightbour, new HashSet<Projectable> { currBlock }));
+                                        visited.Add(neighbour);
+                                        stack.AddLast(new KeyValuePair<Projectable, HashSet<Projectable>>(neighbour, new HashSet<Projectable> { currBlock }));
                                         break;  // <-- Spread search! 
                                     }
                                 }
@@ -841,7 +841,7 @@ public class InvisibleManager : MonoBehaviour
                     bool moveTop;
                     bool moveLeft;
                     bool moveFront;
-                    bool moveBackward;
+                    bool moveForward;
 
                     do
                     {
@@ -857,51 +857,51 @@ public class InvisibleManager : MonoBehaviour
                         {
                             tmpBlock = queue.Dequeue();
                             
-                            foreach (Projectable neightbour in tmpBlock.myNeighbours)
+                            foreach (Projectable neighbour in tmpBlock.myNeighbours)
                             {
                                 //if visited in this while enumeration
-                                if (!tmpVisited.Contains(neightbour) &&
-                                    blockDic.Values.Contains(neightbour))
+                                if (!tmpVisited.Contains(neighbour) &&
+                                    blockDic.Values.Contains(neighbour))
                                 {
                                     // Parent block
-                                    projPos = IsoProjectionPos(neightbour, tmpBlock);
+                                    projPos = IsoProjectionPos(neighbour, tmpBlock);
                                     
                                     if (projPos != Vector3.negativeInfinity &&
-                                        IsoCanProjectToParent(neightbour, tmpBlock, projPos, out moveTop, out moveFront, out moveLeft, out moveBackward))
+                                        IsoCanProjectToParent(neighbour, tmpBlock, projPos, out moveTop, out moveFront, out moveLeft, out moveForward))
                                     {
-                                        neightbour.ProjectInvisible(projPos, moveTop, moveFront, moveLeft);
-                                        neightbour.myProjectPos = projPos;
-                                        tmpVisited.Add(neightbour);
-                                        queue.Enqueue(neightbour);
-                                        neightbour.myNeighbourParents.Add(tmpBlock);
+                                        neighbour.ProjectInvisible(projPos, moveTop, moveFront, moveLeft);
+                                        neighbour.myProjectPos = projPos;
+                                        tmpVisited.Add(neighbour);
+                                        queue.Enqueue(neighbour);
+                                        neighbour.myNeighbourParents.Add(tmpBlock);
                                     }
                                 }
-                                else if (!tmpBlock.myNeighbourParents.Contains(neightbour) &&
-                                    neightbour.myNeighbourParents.Count == 1)
+                                else if (!tmpBlock.myNeighbourParents.Contains(neighbour) &&
+                                    neighbour.myNeighbourParents.Count == 1)
                                 {
                                     // dead end, only check if not top (from its parent), 
                                     //  not top (from the dead end block) 
                                     //  neighbor is not between high and low
 
-                                    tmpParent = neightbour.myNeighbourParents.First();
-                                    if (!(TopQuadConnected(neightbour, tmpParent) ||
-                                        TopQuadConnected(neightbour, tmpBlock)))
+                                    tmpParent = neighbour.myNeighbourParents.First();
+                                    if (!(TopQuadConnected(neighbour, tmpParent) ||
+                                        TopQuadConnected(neighbour, tmpBlock)))
                                     {
-                                        int diff1 = neightbour.screenCoord.y - tmpBlock.screenCoord.y;
-                                        int diff2 = neightbour.screenCoord.y - tmpParent.screenCoord.y;
+                                        int diff1 = neighbour.screenCoord.y - tmpBlock.screenCoord.y;
+                                        int diff2 = neighbour.screenCoord.y - tmpParent.screenCoord.y;
                                         if (diff1 * diff2 >= 0)
                                             continue;
                                     }
-                                    if ((projPos = IsoProjectionPos(neightbour, tmpBlock)) != Vector3.negativeInfinity)
+                                    if ((projPos = IsoProjectionPos(neighbour, tmpBlock)) != Vector3.negativeInfinity)
                                     {
                                         Utility.WorldToScreen(projPos);
-                                        Utility.WorldToScreen(neightbour.myProjectPos);
-                                        if (IsoCanProjectToParent(neightbour, tmpBlock, projPos, out moveTop, out moveFront, out moveLeft, out moveBackward) &&
-                                            projPos != neightbour.myProjectPos)
+                                        Utility.WorldToScreen(neighbour.myProjectPos);
+                                        if (IsoCanProjectToParent(neighbour, tmpBlock, projPos, out moveTop, out moveFront, out moveLeft, out moveForward) &&
+                                            projPos != neighbour.myProjectPos)
                                         {
-                                            neightbour.ProjectInvisible(projPos, moveTop, moveFront, moveLeft, tmpBlock);
+                                            neighbour.ProjectInvisible(projPos, moveTop, moveFront, moveLeft, tmpBlock);
 
-                                            neightbour.myNeighbourParents.Add(tmpBlock);
+                                            neighbour.myNeighbourParents.Add(tmpBlock);
                                         }
                                     }
                                 }
@@ -1262,12 +1262,12 @@ public class InvisibleManager : MonoBehaviour
         //M | | | | | | |     M: potentialBlock
 
         Vector2 potDicKey = new Vector2(potentialBlock.screenCoord.x, potentialBlock.screenCoord.y);
-        Projectable outterBlock;
+        Projectable topBlock;
 
         // A block on potBlock's top blocks player to jump; push player to prevBlock
-        if ((outterBlock = TryGetBlock(potDicKey + Vector2.up * 2)) != null)
+        if ((topBlock = TryGetBlock(potDicKey + Vector2.up * 2)) != null)
         {
-            if (outterBlock.screenCoord.z < potentialBlock.screenCoord.z)
+            if (topBlock.screenCoord.z < potentialBlock.screenCoord.z)
             {
                 return false;
             }

@@ -642,8 +642,8 @@ public class Projectable : MonoBehaviour
             // only calculate how deep it should go
             Vector3Int screenPos = screenCoord;
             int newDepth = depth - screenPos.z;
-            Vector3Int diffScreenPos = Utility.ScreenToWorld(new Vector3Int(0, 0, newDepth));
-            Vector3 newPos = transform.position + (Vector3)diffScreenPos;
+            Vector3Int diffWorldPos = Utility.ScreenToWorld(new Vector3Int(0, 0, newDepth));
+            Vector3 newPos = transform.position + diffWorldPos;
             MoveInvisible(newPos);
             if (isInFrontOfPlayer || isBehindPlayer)
             {

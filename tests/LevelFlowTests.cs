@@ -77,7 +77,7 @@ public class LevelFlowTests
         Is("Title", 5);
         var n = 5;
         foreach (var (load, name) in new (Action, string)[] { (LevelLoader.LoadLevelSelectionScene, "LevelSelection"),
-            (LevelLoader.LoadSettingScene, "Setting"), (LevelLoader.LoadCreditsScene, "Credits"), (LevelLoader.LoadTitileScene, "Title") })
+            (LevelLoader.LoadSettingScene, "Setting"), (LevelLoader.LoadCreditsScene, "Credits"), (LevelLoader.LoadTitleScene, "Title") })
         {
             load();
             Is(name, ++n);

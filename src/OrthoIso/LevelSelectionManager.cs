@@ -398,7 +398,7 @@ namespace OrthoIso
 
         public void OnReturn()
         {
-            LevelLoader.LoadTitileScene();
+            LevelLoader.LoadTitleScene();
         }
 
     }

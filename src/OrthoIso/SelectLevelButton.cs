@@ -103,7 +103,7 @@ namespace OrthoIso
                 return t;
             };
 
-            DG.Tweening.Core.DOSetter<float> settor = delegate (float x)
+            DG.Tweening.Core.DOSetter<float> setter = delegate (float x)
             {
                 t = x;
                 transform.localScale = Mathf.Lerp(1f, hoverScale, t)*Vector3.one;
@@ -111,7 +111,7 @@ namespace OrthoIso
             };
 
 
-            DOTween.To(getter, settor, 1f, hoverAnimTime);
+            DOTween.To(getter, setter, 1f, hoverAnimTime);
         }
 
         public void UnFocus()
@@ -128,18 +128,18 @@ namespace OrthoIso
                 return t;
             };
 
-            DG.Tweening.Core.DOSetter<float> settor = delegate (float x)
+            DG.Tweening.Core.DOSetter<float> setter = delegate (float x)
             {
                 t = x;
                 transform.localScale = Mathf.Lerp(hoverScale, 1f, t)*Vector3.one; ;
                 image.material.SetColor(tintId, Color.Lerp(highlightColor, defaultColor, t));
             };
 
-            DOTween.To(getter, settor, 1f, hoverAnimTime);
+            DOTween.To(getter, setter, 1f, hoverAnimTime);
 
         }
 
-        public void SetLocked(bool lk)
+        public void SetLocked(bool locked)
         {
             //Ignore lock
             isLocked = false;

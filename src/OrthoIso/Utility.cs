@@ -140,7 +140,7 @@ namespace OrthoIso
                 case View.ISO:
                     return new Vector3(v.x - v.z, v.x + 2 * v.y + v.z, v.x - v.y + v.z);
             }
-            return Vector3Int.zero;
+            return Vector3.zero;
         }
 
         public static Vector3Int WorldToScreen(Vector3Int v)

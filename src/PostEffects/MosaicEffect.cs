@@ -4,30 +4,30 @@ using UnityEngine;
 public class MosaicEffect : MonoBehaviour {
 
 	public float step = 150f;
-	private static Material _mosiacEffectMat;
+	private static Material _mosaicEffectMat;
 	public bool needBlur = false;
-	private static Material MossaicEffectMat {
+	private static Material MosaicEffectMat {
 		get {
-			if (_mosiacEffectMat == null)
+			if (_mosaicEffectMat == null)
 			{
-				_mosiacEffectMat = PostEffectUtility.GenerateMaterial(Shader.Find("OrthoIsoPostEffect/MosaicEffect"));
+				_mosaicEffectMat = PostEffectUtility.GenerateMaterial(Shader.Find("OrthoIsoPostEffect/MosaicEffect"));
 			}
-			return _mosiacEffectMat;
+			return _mosaicEffectMat;
 		}
 	}
 
 	public void SetStep(float _step)
 	{
 		step = _step;
-		needBlur = _step < 500 ;
+		needBlur = _step < OrthoIso.Var.MosaicStepMax;
 	}
 
 	private void OnRenderImage(RenderTexture source, RenderTexture destination)
 	{
-		MossaicEffectMat.SetFloat("_step",step);
+		MosaicEffectMat.SetFloat("_step",step);
 		if (needBlur)
 		{
-			Graphics.Blit(source, destination, MossaicEffectMat);
+			Graphics.Blit(source, destination, MosaicEffectMat);
 		}
 		else
 		{

@@ -65,13 +65,13 @@ public static class LevelLoader
         Events.LevelFinishEvent.Invoke();
 
         // Exit scene transition
-        float num = Var.MosaicStepMax;
+        float step = Var.MosaicStepMax;
         DOTween.To(() =>
         {
-            return num;
+            return step;
         }, x =>
         {
-            num = x;
+            step = x;
             CameraController.Instance.mosaic.SetStep(x);
         }, Var.MosaicStepMin, Var.MosaicTimeOut)
                 .SetEase(Ease.Linear);
@@ -156,7 +156,7 @@ public static class LevelLoader
         Events.PauseUIEvent.Invoke(isGamePaused);
     }
 
-    public static void LoadTitileScene()
+    public static void LoadTitleScene()
     {
         if (!SceneManager.GetSceneByName(Var.TitleSceneName).isLoaded)
         {

@@ -275,13 +275,13 @@ public class CameraController : MonoBehaviour
     private void Mosaic()
     {
         LevelLoader.FreezeInput(true);
-        float vic = OrthoIso.Var.MosaicStepMin;
+        float step = OrthoIso.Var.MosaicStepMin;
         float max = OrthoIso.Var.MosaicStepMax;
         float time = OrthoIso.Var.MosaicTimeIn;
-        DOTween.To(() => vic,
+        DOTween.To(() => step,
                    (x) =>
                    {
-                       vic = x;
+                       step = x;
                        mosaic.SetStep(x);
                    },
                    max,

@@ -69,7 +69,7 @@ public class Magnet : Mech, ITarget
         float targetDist = maxRangeSq;
         foreach (var metal in metalList)
         {
-            Vector3 v2 = (Vector3)(metal.myProj.screenCoord - basePos);
+            Vector3 v2 = metal.myProj.screenCoord - basePos;
             if (IsAlign(v1, v2))
             {
                 if (v1.x != 0)
@@ -97,7 +97,7 @@ public class Magnet : Mech, ITarget
             //check for obstacles touched earlier
             foreach (var proj in InvisibleManager.Instance.projSet)
             {
-                Vector3 v2 = (Vector3)(proj.coord - basePos);
+                Vector3 v2 = proj.coord - basePos;
                 if (IsAlign(v1, v2))
                 {
                     if (v1.x != 0)

@@ -10,7 +10,7 @@ public class Metal : MonoBehaviour
     [HideInEditor] public Transform originParent;
 
     Vector3 originPos;
-    Magnet attachedMagnent;
+    Magnet attachedMagnet;
     Tween myTween;
 
     bool _isTweening = false;
@@ -59,7 +59,7 @@ public class Metal : MonoBehaviour
 
     public void Attach(Magnet magnet)
     {
-        attachedMagnent = magnet;
+        attachedMagnet = magnet;
         _isTweening = true;
         myTween = transform.DOMove(magnet.parentProj.transform.position + magnet.transform.up, tweenTime).SetEase(Ease.Linear).OnComplete(() =>
         {
@@ -78,7 +78,7 @@ public class Metal : MonoBehaviour
             myTween.Kill();
         }
         transform.parent = originParent;
-        attachedMagnent = null;
+        attachedMagnet = null;
         rigidbody.isKinematic = false;
         rigidbody.constraints = detachConstraint;
     }

@@ -164,11 +164,11 @@ public class Piece : Mech
                 }
 
                 cm = positions.Count > 0 ? cm / positions.Count : transform.position;
-                var player = transform.position;
+                var selfPos = transform.position;
                 switch (focusType)
                 {
                     case FocusEnum.Self:
-                        Events.FocusEvent.Invoke(new FocusInfo(player,
+                        Events.FocusEvent.Invoke(new FocusInfo(selfPos,
                             /*onComplete*/ (Action)TryDisappear + ActivateTargets, null));
                         break;
 
@@ -178,7 +178,7 @@ public class Piece : Mech
                         break;
 
                     case FocusEnum.Both:
-                        Events.FocusEvent.Invoke(new FocusInfo(player,
+                        Events.FocusEvent.Invoke(new FocusInfo(selfPos,
                             /*onComplete*/ TryDisappear,
                             new FocusInfo(cm, /*onComplete*/ ActivateTargets, null)));
                         break;

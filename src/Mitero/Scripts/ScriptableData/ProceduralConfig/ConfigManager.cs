@@ -26,13 +26,13 @@ public static class ConfigManager
         }
     }
 
-    static ConfigData _diaglogueConfig = null;
+    static ConfigData _dialogueConfig = null;
     public static ConfigData DialogueConfig {
         get {
-            if(_diaglogueConfig == null) {
-                _diaglogueConfig = GetConfigData("Dialogue");
+            if(_dialogueConfig == null) {
+                _dialogueConfig = GetConfigData("Dialogue");
             }
-            return _diaglogueConfig;
+            return _dialogueConfig;
         }
     }
 
@@ -48,7 +48,7 @@ public static class ConfigManager
 
     public static void AddConfigData(string configName)
     {
-        var data = GetConfigData(configName);
+        GetConfigData(configName);
     }
 
     public static ConfigData GetConfigData(string configName)
