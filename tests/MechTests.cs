@@ -105,30 +105,30 @@ public class MechTests
     [Fact]
     public void J16_LaserBeamStopsAtBlockerOrMaxLengthAndKillsPlayer()
     {
-        LaserEmitter l = null;
+        LaserEmitter emitter = null;
         GameObject beam = null;
-        Crumble k = null;
+        Crumble crumble = null;
         Var.RespawnPrevBlock = false;
         try
         {
             Play.Flat(6, () =>
             {
                 var holder = Layout.Child(Layout.Child(null, "Lasers").transform, "Holder").transform;
-                l = Layout.Child(holder, "Emitter", typeof(BoxCollider), typeof(Projectable)).AddComponent<LaserEmitter>();
-                l.transform.position = new Vector3(3, 0.7f, 0);
-                l.GetComponent<BoxCollider>().size = Vector3.one * 0.4f;
-                l.gameObject.layer = 2;
-                beam = Layout.Child(l.transform, "Laser", typeof(MeshFilter), typeof(MeshRenderer));
-                k = Layout.Block(new Vector3Int(3, 3, 0), typeof(Crumble)).GetComponent<Crumble>();
+                emitter = Layout.Child(holder, "Emitter", typeof(BoxCollider), typeof(Projectable)).AddComponent<LaserEmitter>();
+                emitter.transform.position = new Vector3(3, 0.7f, 0);
+                emitter.GetComponent<BoxCollider>().size = Vector3.one * 0.4f;
+                emitter.gameObject.layer = 2;
+                beam = Layout.Child(emitter.transform, "Laser", typeof(MeshFilter), typeof(MeshRenderer));
+                crumble = Layout.Block(new Vector3Int(3, 3, 0), typeof(Crumble)).GetComponent<Crumble>();
             });
             Assert.Equal(1.8f, beam.transform.localScale.y, 2);
             Assert.Equal(0.9f, beam.transform.localPosition.y, 2);
-            k.Activate();
+            crumble.Activate();
             Host.Frame();
             Events.MapChangeEvent.Invoke();
             Host.Frame();
-            Assert.Equal(l.maxLength, beam.transform.localScale.y, 2);
-            Assert.Equal(l.maxLength / 2, beam.transform.localPosition.y, 2);
+            Assert.Equal(emitter.maxLength, beam.transform.localScale.y, 2);
+            Assert.Equal(emitter.maxLength / 2, beam.transform.localPosition.y, 2);
             Play.Hold(KeyCode.D, 1.3f);
             Assert.True(PlayerController.Instance.transform.position.x < 1);
         }

@@ -341,9 +341,9 @@ public class PlayerTests
         var jumps = Play.Record(Events.JumpInputEvent);
         var views = Play.Record(Events.ViewInputEvent);
         var ui = Play.Record(Events.UIMoveInputEvent);
-        var counts = new[] { Events.ActionInputEvent, Events.PauseInputEvent, Events.UIConfirmEvent, Events.UICancelEvent, Events.UILeftEvent, Events.UIRightEvent };
-        var n = System.Array.ConvertAll(counts, Play.Count);
-        int[] N() => System.Array.ConvertAll(n, f => f());
+        var counted = new[] { Events.ActionInputEvent, Events.PauseInputEvent, Events.UIConfirmEvent, Events.UICancelEvent, Events.UILeftEvent, Events.UIRightEvent };
+        var counters = System.Array.ConvertAll(counted, Play.Count);
+        int[] N() => System.Array.ConvertAll(counters, f => f());
         foreach (var k in new[] { KeyCode.A, KeyCode.W, KeyCode.Space, KeyCode.E, KeyCode.F, KeyCode.Return, KeyCode.Backspace }) Host.Press(k);
         Host.Frame();
         Assert.Equal(new Vector2(-1, 1), moves[^1]);

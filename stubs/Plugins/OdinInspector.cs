@@ -21,9 +21,6 @@ namespace Sirenix.OdinInspector
     {
         public InlineEditorAttribute(InlineEditorModes inlineEditorMode = InlineEditorModes.GUIOnly)
         {
-            InlineEditorMode = inlineEditorMode;
         }
-
-        public InlineEditorModes InlineEditorMode { get; }
     }
 }

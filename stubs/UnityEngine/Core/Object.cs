@@ -37,7 +37,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            var copy = (T)((Object)original).InstantiateCopy();
+            var copy = (T)original.InstantiateCopy();
             copy.name = original.name + "(Clone)";
             return copy;
         }
